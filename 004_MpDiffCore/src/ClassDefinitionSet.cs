@@ -89,7 +89,7 @@ namespace MpDiff.Core
 			{
 				di = (DiffItem)this.items[key];
 
-				if(di.Functional.State == DiffState.Unchanged)
+				if(di.Functional.State == DiffState.NotApplicable)
 				{
 					sourceClassDefinition = (ClassDefinition)di.Source;
 					targetClassDefinition = (ClassDefinition)di.Target;

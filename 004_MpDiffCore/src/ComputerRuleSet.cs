@@ -86,7 +86,7 @@ namespace MpDiff.Core
 			{
 				di = (DiffItem)this.items[key];
 
-				if(di.Functional.State == DiffState.Unchanged)
+				if(di.Functional.State == DiffState.NotApplicable)
 				{
 					sourceComputerRule = (ComputerRule)di.Source;
 					targetComputerRule = (ComputerRule)di.Target;

@@ -68,7 +68,7 @@ namespace MpDiff.Core
             foreach (string key in items.Keys)
             {
                 DiffItem di = (DiffItem)(items[key]);
-                if (di.Functional.State == DiffState.Unchanged)
+                if (di.Functional.State == DiffState.NotApplicable)
                 {
                     MpInfoModel.Diagram src = (MpInfoModel.Diagram)(di.Source);
                     MpInfoModel.Diagram tgt = (MpInfoModel.Diagram)(di.Target);

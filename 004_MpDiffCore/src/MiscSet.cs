@@ -33,7 +33,7 @@ namespace MpDiff.Core
 				DiffItem di = (DiffItem)items[key];
 				// if the item does not exist in src or tgt, 
 				// there is nothiing to compare it to
-				if (di.Functional.State == DiffState.Equal)
+				if (di.Functional.State == DiffState.NotApplicable)
 				{
 					ManagementPack src = (ManagementPack)di.Source;
 					ManagementPack tgt = (ManagementPack)di.Target;

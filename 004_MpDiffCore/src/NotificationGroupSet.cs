@@ -76,7 +76,7 @@ namespace MpDiff.Core
 				DiffItem di = (DiffItem)items[key];
 				// if the item does not exist in src or tgt, 
 				// there is nothiing to compare it to
-				if(di.Functional.State == DiffState.Equal)
+				if(di.Functional.State == DiffState.NotApplicable)
 				{
 					NotificationGroup src = (NotificationGroup)di.Source;
 					NotificationGroup tgt = (NotificationGroup)di.Target;

@@ -76,7 +76,7 @@ namespace MpDiff.Core
             foreach (string key in items.Keys)
             {
                 diffItem = (DiffItem)items[key];
-                if (diffItem.Functional.State == DiffState.Unchanged)
+                if (diffItem.Functional.State == DiffState.NotApplicable)
                 {
                     MpInfoModel.Operator srcOp = (MpInfoModel.Operator)diffItem.Source;
                     MpInfoModel.Operator tgtOp = (MpInfoModel.Operator)diffItem.Target;

@@ -68,7 +68,7 @@ namespace MpDiff.Core
             foreach (string key in items.Keys)
             {
                 DiffItem di = (DiffItem)items[key];
-                if (di.Functional.State == DiffState.Unknown)
+                if (di.Functional.State == DiffState.NotApplicable)
                 {
                     ProcessingRule s = (ProcessingRule)di.Source;
                     ProcessingRule t = (ProcessingRule)di.Target;

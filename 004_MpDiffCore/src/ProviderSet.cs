@@ -76,7 +76,7 @@ namespace MpDiff.Core
             foreach (string key in items.Keys)
             {
                 di = (DiffItem)items[key];
-                if (di.Functional.State == DiffState.Unchanged)
+                if (di.Functional.State == DiffState.NotApplicable)
                 {
                     srcse = (Provider)di.Source;
                     tgtse = (Provider)di.Target;

@@ -89,7 +89,7 @@ namespace MpDiff.Core
 			{
 				di = (DiffItem)items[id];
 
-				if(di.Functional.State == DiffState.Unchanged)
+				if(di.Functional.State == DiffState.NotApplicable)
 				{
 					oldRuleGroup = (RuleGroup)di.Source;
 					newRuleGroup = (RuleGroup)di.Target;

@@ -87,7 +87,7 @@ namespace MpDiff.Core
 			{
 				di = (DiffItem)items[id];
 
-				if(di.Functional.State == DiffState.Unchanged)
+				if(di.Functional.State == DiffState.NotApplicable)
 				{
 					oldScript = (Script)di.Source;
 					newScript = (Script)di.Target;

@@ -85,7 +85,7 @@ namespace MpDiff.Core
 			{
 				di = (DiffItem)items[id];
 
-				if(di.Functional.State == DiffState.Unchanged)
+				if(di.Functional.State == DiffState.NotApplicable)
 				{
 					oldShape = (Shape)di.Source;
 					newShape = (Shape)di.Target;

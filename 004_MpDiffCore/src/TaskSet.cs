@@ -77,7 +77,7 @@ namespace MpDiff.Core
             foreach (string key in items.Keys)
             {
                 DiffItem di = (DiffItem)items[key];
-                if (di.Functional.State == DiffState.Unchanged)
+                if (di.Functional.State == DiffState.NotApplicable)
                 {
                     Task src = ((Task)(di.Source));
                     Task tgt = ((Task)(di.Target));

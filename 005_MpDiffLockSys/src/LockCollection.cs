@@ -69,28 +69,28 @@ namespace MpDiff.LockSys
 
 				bool flag = false;
 
-				if (li.FunctionalLocked && di.Functional.State != DiffState.BothPresentAndLive)
+				if (li.FunctionalLocked && di.Functional.State != DiffState.Unchanged)
 				{
 					flag = true;
 					li.FunctionalViolation = true;
 					li.ViolationMessage.AppendFormat("\tFunctional violated lock.\n");
 				}
 
-				if (li.InformationalLocked && di.Informational.State != DiffState.BothPresentAndLive)
+				if (li.InformationalLocked && di.Informational.State != DiffState.Unchanged)
 				{
 					flag = true;
 					li.InformationViolation = true;
 					li.ViolationMessage.AppendFormat("\tInformational violated lock.\n");
 				}
 
-				if (li.OrganizationalLocked && di.Organizational.State != DiffState.BothPresentAndLive)
+				if (li.OrganizationalLocked && di.Organizational.State != DiffState.Unchanged)
 				{
 					flag = true;
 					li.OrganizationalViolation = true;
 					li.ViolationMessage.AppendFormat("\tOrganizational violated lock.\n");
 				}
 
-				if (li.DeploymentLocked && di.Deployment.State != DiffState.BothPresentAndLive)
+				if (li.DeploymentLocked && di.Deployment.State != DiffState.Unchanged)
 				{
 					flag = true;
 					li.DeploymentViolation = true;
