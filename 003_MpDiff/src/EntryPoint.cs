@@ -173,8 +173,8 @@ namespace MpDiff
 				{
 					XmlTextReader tr1 = new XmlTextReader(sourceFName);
 					XmlValidatingReader vr1 = new XmlValidatingReader(tr1);
+					// No null XmlResolver here: with none, the validator never loads the schema added above.
 					vr1.Schemas.Add(s);
-					vr1.XmlResolver = null;
 					vr1.ValidationType = ValidationType.Schema;
 					vr1.ValidationEventHandler += new ValidationEventHandler(ValidationError);
 
@@ -201,7 +201,6 @@ namespace MpDiff
 					XmlTextReader tr2 = new XmlTextReader(targetFName);
 					XmlValidatingReader vr2 = new XmlValidatingReader(tr2);
 					vr2.Schemas.Add(s);
-					vr2.XmlResolver = null;
 					vr2.ValidationType = ValidationType.Schema;
 					vr2.ValidationEventHandler += new ValidationEventHandler(ValidationError);
 

@@ -1,0 +1,11 @@
+namespace MpInfoModel
+{
+	public class ClassAttribute
+	{
+		public string AttributeId;
+		public string ClassId;
+		public string IsPrimary;
+		public string IsStatus;
+		public string Name;
+	}
+}

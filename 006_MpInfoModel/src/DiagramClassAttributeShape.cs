@@ -1,0 +1,9 @@
+namespace MpInfoModel
+{
+	public class DiagramClassAttributeShape
+	{
+		public string DiagramClassAttrID;
+		public string ShapeID;
+		public string Value;
+	}
+}

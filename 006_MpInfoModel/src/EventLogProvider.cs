@@ -1,0 +1,7 @@
+namespace MpInfoModel
+{
+	public class EventLogProvider
+	{
+		public string LogName;
+	}
+}

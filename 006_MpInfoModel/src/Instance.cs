@@ -1,0 +1,8 @@
+namespace MpInfoModel
+{
+	public class Instance
+	{
+		public string AllInstances;
+		public string InstanceName;
+	}
+}

@@ -1,0 +1,9 @@
+namespace MpInfoModel
+{
+	public class NotificationGroup
+	{
+		public string ClassId;
+		public string Name;
+		public string NotificationGroupId;
+	}
+}

@@ -1,0 +1,10 @@
+namespace MpInfoModel
+{
+	public class PrComment
+	{
+		public string Comment;
+		public string CommentId;
+		public string Sequence;
+		public string Type;
+	}
+}

@@ -1,0 +1,8 @@
+namespace MpInfoModel
+{
+	public class SeverityCriteria
+	{
+		public string Criteria;
+		public string Severity;
+	}
+}

@@ -1,0 +1,9 @@
+namespace MpInfoModel
+{
+	public class WMIProvider
+	{
+		public string Namespace;
+		public string PropertyList;
+		public string Query;
+	}
+}
