@@ -137,7 +137,7 @@ namespace MpDiff.Core
 			ShapeSet shapeSet = new ShapeSet("Shapes",locMode);
 			sets.Add(shapeSet.Name, shapeSet);
 			KnowledgeBaseSet knowledgeBaseSet = new KnowledgeBaseSet("KnowledgeBases",locMode);
-			sets.Add(knowledgeBaseSet.Name, knowledgeBaseSet);
+			if (!ignoreKb) sets.Add(knowledgeBaseSet.Name, knowledgeBaseSet);
 			DiagramSet diagramSet = new DiagramSet("Diagrams",locMode);
 			sets.Add(diagramSet.Name, diagramSet);
 			OperatorSet operatorSet = new OperatorSet("Operators",locMode);
