@@ -147,9 +147,8 @@ namespace MpDiff
 
 			// Use the EXE name to find our local directory.
 			string p = Application.ExecutablePath;
-			// Keeps everything before the last backslash, so the schema path is built by appending
-			// \mommp.xsd.
-			exePath = p.Substring(0, p.LastIndexOf("\\"));
+			// Keeps the executable's folder, where the schema mommp.xsd is looked for.
+			exePath = Path.GetDirectoryName(p);
 
 			// Create our basic tree structure, add Results -> Summary, Results -> Details
 			rootNode = new TreeNode("Results");
@@ -1007,7 +1006,7 @@ namespace MpDiff
 			statusBar.Text = "Loading, and validating management packs...";
 
 			// Without the schema beside the executable the application closes.
-			FileInfo si = new FileInfo(this.exePath + "\\mommp.xsd");
+			FileInfo si = new FileInfo(Path.Combine(this.exePath, "mommp.xsd"));
 			if (!si.Exists)
 			{
 				MessageBox.Show("The " + si.FullName + " file doesn't exist.");
@@ -1016,7 +1015,7 @@ namespace MpDiff
 				return;
 			}
 
-			XmlTextReader schemaReader = new XmlTextReader(exePath + "\\mommp.xsd");
+			XmlTextReader schemaReader = new XmlTextReader(Path.Combine(exePath, "mommp.xsd"));
 			// Problems in the schema itself go to SchemaError instead of being thrown.
 			XmlSchema schema = XmlSchema.Read(schemaReader, new ValidationEventHandler(SchemaError));
 
