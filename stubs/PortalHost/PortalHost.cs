@@ -12,9 +12,12 @@ using Microsoft.SharePoint.WebPartPages;
 
 public class PortalHost
 {
-	public static void Main(string[] args)
+	/// <summary>
+	/// Puts the web part's tool parts in a tool pane whose selected web part it is, and renders the
+	/// pane's HTML.
+	/// </summary>
+	public static ToolPane Show(WebPart webPart, TextWriter html)
 	{
-		MOM2005_Web_Part.MOM2005_Web_Part webPart = new MOM2005_Web_Part.MOM2005_Web_Part();
 		ToolPane pane = new ToolPane();
 		pane.ID = "ToolPane";
 		pane.SelectedWebPart = webPart;
@@ -22,10 +25,15 @@ public class PortalHost
 		{
 			pane.Controls.Add(part);
 		}
-
-		StringWriter html = new StringWriter();
 		pane.RenderControl(new HtmlTextWriter(html));
-		Console.WriteLine(html);
+		return pane;
+	}
+
+	public static void Main(string[] args)
+	{
+		MOM2005_Web_Part.MOM2005_Web_Part webPart = new MOM2005_Web_Part.MOM2005_Web_Part();
+		ToolPane pane = Show(webPart, Console.Out);
+		Console.WriteLine();
 		Console.WriteLine();
 
 		foreach (ToolPart part in pane.Controls)

@@ -1,11 +1,9 @@
-using System.Collections;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint.WebPartPages;
-using MOM2005_Web_Part;
 using Xunit;
 
 namespace MpDiff.Tests
@@ -16,19 +14,12 @@ namespace MpDiff.Tests
 	public class WebPartTests
 	{
 		/// <summary>
-		/// Puts the web part's tool part in a tool pane and renders the pane, as the host does.
+		/// Shows the web part's tool part in a tool pane, as the example host does.
 		/// </summary>
 		static ToolPart Show(MOM2005_Web_Part.MOM2005_Web_Part webPart, out string html)
 		{
-			ToolPane pane = new ToolPane();
-			pane.ID = "ToolPane";
-			pane.SelectedWebPart = webPart;
-			foreach (ToolPart part in webPart.GetToolParts())
-			{
-				pane.Controls.Add(part);
-			}
 			StringWriter page = new StringWriter();
-			pane.RenderControl(new HtmlTextWriter(page));
+			ToolPane pane = PortalHost.Show(webPart, page);
 			html = page.ToString();
 			return (ToolPart)pane.Controls[0];
 		}
