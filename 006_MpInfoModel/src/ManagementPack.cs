@@ -57,12 +57,17 @@ namespace MpInfoModel
 					ArrayList list = (ArrayList)field.GetValue(item);
 					foreach (XmlNode entry in child.ChildNodes)
 					{
+						if (entry.NodeType != XmlNodeType.Element)
+						{
+							continue;
+						}
+
 						Type entryType = typeof(ManagementPack).Assembly.GetType("MpInfoModel." + entry.Name);
-						if (entry.NodeType == XmlNodeType.Element && entry.Name == "Value")
+						if (entry.Name == "Value")
 						{
 							list.Add(entry.InnerText);
 						}
-						else if (entry.NodeType == XmlNodeType.Element && entryType != null)
+						else if (entryType != null)
 						{
 							list.Add(Read(entryType, (XmlElement)entry));
 						}
