@@ -199,10 +199,10 @@ namespace MpDiff.Core
 			
 			if(!locMode)
 			{
-				if(src.ClassId != tgt.ClassId)
+				if(src.Name != tgt.Name)
 				{
 					isInformational = true;
-					informationalDelta.AppendFormat("\tClassId has changed from \"{0}\" to \"{1}\"\r\n",src.ClassId,tgt.ClassId);
+					informationalDelta.AppendFormat("\tName has changed from \"{0}\" to \"{1}\"\r\n",src.Name,tgt.Name);
 					di.Informational.State = DiffState.Changed;
 				}
 			}

@@ -605,6 +605,7 @@ namespace MpDiff.Core
             }
             if (funcChanged)
             {
+                di.Functional.State = DiffState.Changed;
                 di.Functional.Description += funcDesc.ToString();
             }
             if (infoChanged)

@@ -169,7 +169,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Functional.State = DiffState.Changed;
-                    di.Functional.Description = "Criteria \"" + srcCrit.Property.ToString() + "\" has been deleted.\r\n";
+                    di.Functional.Description += "Criteria \"" + srcCrit.Property.ToString() + "\" has been deleted.\r\n";
                 }
             }
             foreach (Criteria tgtCrit in tgt.Criteria)
@@ -186,7 +186,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Functional.State = DiffState.Changed;
-                    di.Functional.Description = "Criteria \"" + tgtCrit.Property.ToString() + "\" has been added.\r\n";
+                    di.Functional.Description += "Criteria \"" + tgtCrit.Property.ToString() + "\" has been added.\r\n";
                 }
             }
             foreach (Response srcResp in src.Responses)
@@ -201,12 +201,12 @@ namespace MpDiff.Core
                     tempDi.Functional.State = DiffState.Unchanged;
                     tempDi.Informational.State = DiffState.Unchanged;
                     TaskSet.DiffResponse(tempDi, srcResp, tgtResp, tempTbDesc);
-                    if (tempDi.Functional.State != DiffState.Unchanged || tempDi.Informational.State != DiffState.Unchanged)
+                    if (tempTbDesc.Length == 0)
                     {
                         foundResp = true;
                     }
                 }
-                if (foundResp == true)
+                if (foundResp == false)
                 {
                     di.Functional.State = DiffState.Changed;
                 }
@@ -289,7 +289,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Functional.State = DiffState.Changed;
-                    di.Functional.Description = "SeverityCriteria \"" + srcSc.Criteria + "\"has been deleted.\r\n";
+                    di.Functional.Description += "SeverityCriteria \"" + srcSc.Criteria + "\"has been deleted.\r\n";
                 }
             }
             foreach (SeverityCriteria tgtSc in tgt.AlertConfigSeverityCriteria)
@@ -306,7 +306,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Functional.State = DiffState.Changed;
-                    di.Functional.Description = "SeverityCriteria \"" + tgtSc.Criteria + "\"has been added.\r\n";
+                    di.Functional.Description += "SeverityCriteria \"" + tgtSc.Criteria + "\"has been added.\r\n";
                 }
             }
             foreach (string srcSp in src.SuppressionProperties)
@@ -323,7 +323,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Functional.State = DiffState.Changed;
-                    di.Functional.Description = "SuppressionProperty \"" + srcSp + "\"has been deleted.\r\n";
+                    di.Functional.Description += "SuppressionProperty \"" + srcSp + "\"has been deleted.\r\n";
                 }
             }
             foreach (string tgtSp in tgt.SuppressionProperties)
@@ -340,7 +340,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Functional.State = DiffState.Changed;
-                    di.Functional.Description = "SuppressionProperty \"" + tgtSp + "\"has been added.\r\n";
+                    di.Functional.Description += "SuppressionProperty \"" + tgtSp + "\"has been added.\r\n";
                 }
             }
             foreach (PrComment srcPrC in src.PrComments)
@@ -358,7 +358,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Informational.State = DiffState.Changed;
-                    di.Informational.Description = "PrComment \"" + srcPrC.CommentId + "\" has been deleted.\r\n";
+                    di.Informational.Description += "PrComment \"" + srcPrC.CommentId + "\" has been deleted.\r\n";
                 }
             }
             foreach (PrComment tgtPrC in tgt.PrComments)
@@ -375,7 +375,7 @@ namespace MpDiff.Core
                 if (found == false)
                 {
                     di.Informational.State = DiffState.Changed;
-                    di.Informational.Description = "PrComment \"" + tgtPrC.CommentId + "\" has been added.\r\n";
+                    di.Informational.Description += "PrComment \"" + tgtPrC.CommentId + "\" has been added.\r\n";
                 }
             }
             if (locMode == false)

@@ -55,13 +55,54 @@ namespace MpDiff.Tests
 				false, false);
 			engine.Execute();
 
-			DiffItem rule = (DiffItem)((DiffSet)engine.Sets["ProcessingRules"]).Items["{pr}"];
+			DiffItem rule = Item(engine, "ProcessingRules", "{pr}");
 			Assert.Equal(DiffState.Changed, rule.Functional.State);
 			Assert.Equal("Analyzer is now defined.\r\n", rule.Functional.Description);
-			DiffItem kb = (DiffItem)((DiffSet)engine.Sets["KnowledgeBases"]).Items["{kb}"];
+			DiffItem kb = Item(engine, "KnowledgeBases", "{kb}");
 			Assert.Equal(DiffState.Unchanged, kb.Functional.State);
 			Assert.Equal(DiffState.Changed, kb.Informational.State);
 			Assert.Contains("Child KBComment \"{c}\" has been added to KbComments", kb.Informational.Description);
+		}
+
+		[Fact]
+		public void Changed_children_and_renames_are_reported_with_the_whole_description()
+		{
+			DiffEngine engine = new DiffEngine(
+				Pack("<ProcessingRules><ProcessingRule><RuleId>{resp}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
+					"<ProcessingRule><RuleId>{same}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
+					"<ProcessingRule><RuleId>{pr}</RuleId><Name>Old</Name></ProcessingRule></ProcessingRules>" +
+					"<ClassDefinitions><ClassDefinition><ClassDefinitionId>{cd}</ClassDefinitionId>" +
+					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>Old</Name></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
+					"<Diagrams><Diagram><DiagramId>{d}</DiagramId><DiagramClassRelations><DiagramClassRelation><RelationId>rel</RelationId>" +
+					"<DiagramClassRelationAttrs><DiagramClassRelationAttribute><RelationAttrId>ra1</RelationAttrId></DiagramClassRelationAttribute></DiagramClassRelationAttrs>" +
+					"</DiagramClassRelation></DiagramClassRelations></Diagram></Diagrams>"),
+				Pack("<ProcessingRules><ProcessingRule><RuleId>{resp}</RuleId><Responses><Response><Command>reboot.cmd</Command></Response></Responses></ProcessingRule>" +
+					"<ProcessingRule><RuleId>{same}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
+					"<ProcessingRule><RuleId>{pr}</RuleId><Name>New</Name><PrComments>" +
+					"<PrComment><CommentId>{c1}</CommentId><Sequence>1</Sequence><Type>1</Type><Comment>a</Comment></PrComment>" +
+					"<PrComment><CommentId>{c2}</CommentId><Sequence>2</Sequence><Type>1</Type><Comment>b</Comment></PrComment></PrComments></ProcessingRule></ProcessingRules>" +
+					"<ClassDefinitions><ClassDefinition><ClassDefinitionId>{cd}</ClassDefinitionId>" +
+					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>New</Name></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
+					"<Diagrams><Diagram><DiagramId>{d}</DiagramId><DiagramClassRelations><DiagramClassRelation><RelationId>rel</RelationId>" +
+					"</DiagramClassRelation></DiagramClassRelations></Diagram></Diagrams>"),
+				false, false);
+			engine.Execute();
+
+			Assert.Equal(DiffState.Changed, Item(engine, "ProcessingRules", "{resp}").Functional.State);
+			Assert.Equal(DiffState.Unchanged, Item(engine, "ProcessingRules", "{same}").Functional.State);
+			Assert.Equal("Name has changed from \"Old\" to \"New\"\r\nPrComment \"{c1}\" has been added.\r\nPrComment \"{c2}\" has been added.\r\n" +
+				"PrComment: MS Knowledge has changed from \"\" to \"ab\"\r\n", Item(engine, "ProcessingRules", "{pr}").Informational.Description);
+			DiffItem cd = Item(engine, "ClassDefinitions", "{cd}");
+			Assert.Equal(DiffState.Changed, cd.Informational.State);
+			Assert.Contains("Name has changed from \"Old\" to \"New\"", cd.Informational.Description);
+			DiffItem diagram = Item(engine, "Diagrams", "{d}");
+			Assert.Equal(DiffState.Changed, diagram.Functional.State);
+			Assert.Contains("DiagramClassRelationAttribute \"ra1\" has been deleted.", diagram.Functional.Description);
+		}
+
+		static DiffItem Item(DiffEngine engine, string set, string id)
+		{
+			return (DiffItem)((DiffSet)engine.Sets[set]).Items[id];
 		}
 
 		[Fact]
