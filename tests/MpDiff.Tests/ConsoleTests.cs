@@ -104,6 +104,8 @@ namespace MpDiff.Tests
 			File.WriteAllText(unknown, "<ManagementPack><Colour>red</Colour></ManagementPack>");
 			string otherRoot = Path.Combine(folder, "root.xml");
 			File.WriteAllText(otherRoot, "<Pack><Description>x</Description></Pack>");
+			string noId = Path.Combine(folder, "noid.xml");
+			File.WriteAllText(noId, "<ManagementPack><Operators><Operator><Name>x</Name></Operator></Operators></ManagementPack>");
 			string broken = Path.Combine(folder, "broken.xml");
 			File.WriteAllText(broken, "not xml at all");
 
@@ -112,6 +114,7 @@ namespace MpDiff.Tests
 			Assert.Contains("XML SCHEMA VIOLATIONS:", output);
 			Assert.Contains("Colour", output);
 			Assert.Contains("is not a valid MP XML file", MpDiff(folder, "/src:" + Source, "/tgt:" + otherRoot));
+			Assert.Contains("OperatorId", MpDiff(folder, "/src:" + noId, "/tgt:" + Target));
 			Assert.Contains("Target file " + broken + ", does not appear to be well-formed!", MpDiff(folder, "/src:" + Source, "/tgt:" + broken));
 			Assert.False(File.Exists(Path.Combine(folder, "diffout.xml")));
 
