@@ -552,8 +552,9 @@ namespace MpDiff
 			countMoved = 0;
 
 			// The new DataSet's table is named "Results" again, so no earlier rename applies to
-			// it.
+			// it, and lock import and export find it under that name.
 			oldTableName = null;
+			renderTable = "Results";
 
 			DataSet ds = new DataSet();
 			// Each of the four categories gets a Boolean lock column followed by a string state
@@ -894,7 +895,10 @@ namespace MpDiff
 
 			// Reset the datagrid and tree to summary modes
 			selectorTree.SelectedNode = summaryNode;
-			// The grid is unbound and its caption cleared until a view node is selected.
+			// The grid is unbound and its caption cleared until a view node is selected. It gives up
+			// the focus first: under Mono, a grid that loses the focus ends an edit on its list
+			// manager, which is gone once it is unbound.
+			selectorTree.Select();
 			gridResults.DataSource = null;
 			gridResults.CaptionText = "";
 		}
@@ -979,8 +983,10 @@ namespace MpDiff
 			// Make sure we have a wait cursor
 			Cursor.Current = Cursors.WaitCursor;
 
-			// A fresh engine replaces the previous one before either file dialog opens.
-			engine = new DiffEngine();
+			// The validation state is static, so each compare starts from a clean one; the engine and
+			// its result are replaced only once both packs are read.
+			validationStatus = true;
+			errMsg.Length = 0;
 			statusBar.Text = "No management packs loaded.";
 			OpenFileDialog source = new OpenFileDialog();
 			if (source.ShowDialog() == DialogResult.OK)
@@ -1026,7 +1032,6 @@ namespace MpDiff
 				// Load our source MP and validate its schematic accuracy against the XSD
 				xRead = new XmlTextReader(sourceMp.FullName);
 				xValRead = new XmlValidatingReader(xRead);
-				xValRead.XmlResolver = null;
 				xValRead.Schemas.Add(schema);
 				xValRead.ValidationType = ValidationType.Schema;
 				xValRead.ValidationEventHandler += new ValidationEventHandler(ValidationError);
@@ -1037,6 +1042,7 @@ namespace MpDiff
 				}
 				if (validationStatus == false)
 				{
+					MessageBox.Show("The supplied Source XML file: " + sourceMp.FullName + ", is not a valid MP XML file.\r\nXML SCHEMA VIOLATIONS:\r\n" + errMsg.ToString());
 					return;
 				}
 			}
@@ -1052,7 +1058,6 @@ namespace MpDiff
 			{
 				XmlTextReader xRead2 = new XmlTextReader(targetMp.FullName);
 				XmlValidatingReader xValRead2 = new XmlValidatingReader(xRead2);
-				xValRead2.XmlResolver = null;
 				xValRead2.Schemas.Add(schema);
 				xValRead2.ValidationType = ValidationType.Schema;
 				xValRead2.ValidationEventHandler += new ValidationEventHandler(ValidationError);
@@ -1061,6 +1066,7 @@ namespace MpDiff
 				}
 				if (validationStatus == false)
 				{
+					MessageBox.Show("The supplied Target XML file: " + targetMp.FullName + ", is not a valid MP XML file.\r\nXML SCHEMA VIOLATIONS:\r\n" + errMsg.ToString());
 					return;
 				}
 			}
@@ -1580,12 +1586,13 @@ namespace MpDiff
 		}
 
 		/// <summary>
-		/// Attached to both validating readers; validation errors come here during Read, and since
-		/// nothing is done reading continues to the end of the file.
+		/// Attached to both validating readers; validation errors come here during Read and are
+		/// collected, and reading continues to the end of the file.
 		/// </summary>
 		private static void ValidationError(Object sender, ValidationEventArgs args)
 		{
-			
+			errMsg.AppendFormat("Validation Error: {0}\n", args.Message);
+			validationStatus = false;
 		}
 		#endregion
 	}

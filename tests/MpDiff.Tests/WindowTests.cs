@@ -93,6 +93,15 @@ namespace MpDiff.Tests
 
 		static void CompareSteps(DiffMain window)
 		{
+			string invalid = Path.Combine(ConsoleTests.NewFolder(), "invalid.xml");
+			File.WriteAllText(invalid, File.ReadAllText(ConsoleTests.Source).Replace("</Description>", "</Description><Bogus>x</Bogus>"));
+			DismissMessage();
+			Answer(invalid, ConsoleTests.Target);
+			Click(window, "Compare Management Packs...");
+			Assert.StartsWith("The supplied Source XML file: " + invalid + ", is not a valid MP XML file.\r\nXML SCHEMA VIOLATIONS:\r\n", message);
+			Assert.Contains("'Bogus'", message);
+			Assert.Equal("", Find<Label>(window, "lblValAdded").Text);
+
 			Compare(window);
 
 			Assert.Equal("1", Find<Label>(window, "lblValAdded").Text);
@@ -147,6 +156,8 @@ namespace MpDiff.Tests
 			Click(window, "Save As...");
 			Assert.Equal("MpDiff", Load(saved).DocumentElement.Name);
 			File.Delete(saved);
+			Answer((string)null);
+			Click(window, "Compare Management Packs...");
 			Click(window, "Save");
 			Assert.Equal(16, Load(saved).SelectNodes("/MpDiff/set").Count);
 
@@ -184,6 +195,15 @@ namespace MpDiff.Tests
 			Assert.Equal(true, grid[admin, 3]);
 			Assert.Equal(true, grid[admin, 9]);
 			Assert.Equal(false, grid[admin, 5]);
+
+			// With the summary shown, a second compare renames no table through the tree.
+			TreeView tree = Find<TreeView>(window, "selectorTree");
+			tree.SelectedNode = tree.Nodes[0].Nodes[0];
+			Compare(window);
+			File.Delete(lockFile);
+			Answer(lockFile);
+			Click(window, "Export Lockfile...");
+			Assert.Equal(21, Load(lockFile).SelectNodes("/locks/lockItem").Count);
 		}
 
 		static void ExitSteps(DiffMain window)
@@ -200,7 +220,7 @@ namespace MpDiff.Tests
 
 		/// <summary>
 		/// Answers the next file dialogs with these files, as a user types a name and presses the
-		/// dialog's button.
+		/// dialog's button; a null name cancels the dialog.
 		/// </summary>
 		static void Answer(params string[] files)
 		{
@@ -213,13 +233,45 @@ namespace MpDiff.Tests
 				{
 					if (dialog.AcceptButton != null && names.Count > 0)
 					{
-						dialog.ActiveControl.Text = (string)names.Dequeue();
+						string name = (string)names.Dequeue();
+						if (name == null)
+						{
+							dialog.CancelButton.PerformClick();
+							continue;
+						}
+						dialog.ActiveControl.Text = name;
 						dialog.AcceptButton.PerformClick();
 					}
 				}
 				if (names.Count == 0)
 				{
 					timer.Dispose();
+				}
+			};
+			timer.Start();
+		}
+
+		static string message;
+
+		/// <summary>
+		/// Closes the next message box, as a user presses its button, and keeps its text in message;
+		/// Mono's message box holds its text in a field of its own.
+		/// </summary>
+		static void DismissMessage()
+		{
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach (Form box in new ArrayList(Application.OpenForms))
+				{
+					FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+					if (text != null)
+					{
+						message = (string)text.GetValue(box);
+						box.Close();
+						timer.Dispose();
+					}
 				}
 			};
 			timer.Start();
