@@ -182,18 +182,11 @@ namespace MpDiff.Core
 				functionalDelta.AppendFormat("\tClassId has changed from \"{0}\" to \"{1}\"\r\n",src.ClassId,tgt.ClassId);
 				di.Functional.State = DiffState.Changed;
 			}
-				
-			if(src.ClassId != tgt.ClassId)
-			{
-				isFunctional = true;
-				functionalDelta.AppendFormat("\tClassId has changed from \"{0}\" to \"{1}\"\r\n",src.ClassId,tgt.ClassId);
-				di.Functional.State = DiffState.Changed;
-			}
 			
-			if(src.ClassId != tgt.ClassId)
+			if(!locMode && src.Description != tgt.Description)
 			{
 				isInformational = true;
-				informationalDelta.AppendFormat("\tClassId has changed from \"{0}\" to \"{1}\"\r\n",src.ClassId,tgt.ClassId);
+				informationalDelta.AppendFormat("\tDescription has changed from \"{0}\" to \"{1}\"\r\n",src.Description,tgt.Description);
 				di.Informational.State = DiffState.Changed;
 			}
 			

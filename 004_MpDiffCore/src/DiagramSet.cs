@@ -516,13 +516,16 @@ namespace MpDiff.Core
         }
         public void DiffDiagramClassAnnotationAttributeShape(DiffItem di, DiagramClassAnnotationAttributeShape src, DiagramClassAnnotationAttributeShape tgt, StringBuilder desc)
         {
-            DiffDiagramClassAnnotationAttributeShape(di, src, tgt, out desc);
+            StringBuilder shapeDesc;
+            DiffDiagramClassAnnotationAttributeShape(di, src, tgt, out shapeDesc);
+            if (shapeDesc != null)
+                desc.Append(shapeDesc.ToString());
         }
         private void DiffDiagramClassAnnotationAttributeShape(DiffItem di, DiagramClassAnnotationAttributeShape src, DiagramClassAnnotationAttributeShape tgt, out StringBuilder desc)
         {
             Boolean changed = false;
             desc = new StringBuilder();
-            desc.AppendFormat("\t\t\tDiagramClassAnnotationAttributeShape: {0}\r\n", src.DiagramClassAnnotationAttrID);
+            desc.AppendFormat("\t\t\tDiagramClassAnnotationAttributeShape: {0}\r\n", src.ShapeID);
             if (src.DiagramClassAnnotationAttrID != tgt.DiagramClassAnnotationAttrID)
             {
                 changed = true;

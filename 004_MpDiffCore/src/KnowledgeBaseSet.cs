@@ -198,15 +198,6 @@ namespace MpDiff.Core
 			}
 			// end of recursion 
 			// only do one level deep comments has to be leaves
-			if (src.KnowledgeBaseSectionId != tgt.KnowledgeBaseSectionId)
-			{
-				di.Informational.Description +=
-					"Child KBComment \"" + tgt.KnowledgeBaseCommentId + "\" " +
-					"KnowledgeBaseSectionId member has changed " +
-					"from \"" + src.KnowledgeBaseSectionId + "\" " +
-					"to \"" + tgt.KnowledgeBaseSectionId + "\"" + Environment.NewLine;
-				di.Informational.State = DiffState.Changed;
-			}
 
 		}
 	}

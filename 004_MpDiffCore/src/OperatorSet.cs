@@ -87,7 +87,7 @@ namespace MpDiff.Core
                         diffItem.Functional.Description += "ClsId has changed from \"" + srcOp.ClsId + "\" to \"" + tgtOp.ClsId + "\"\r\n";
                         diffItem.Functional.State = DiffState.Changed;
                     }
-                    if (srcOp.Name != tgtOp.Name)
+                    if (!locMode && srcOp.Name != tgtOp.Name)
                     {
                         diffItem.Informational.Description += "Name has changed from \"" + srcOp.Name + "\" to \"" + tgtOp.Name + "\"\r\n";
                         diffItem.Informational.State = DiffState.Changed;

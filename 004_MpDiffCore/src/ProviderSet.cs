@@ -182,7 +182,6 @@ namespace MpDiff.Core
                     if (s.InstanceName == t.InstanceName)
                     {
                         hit = true;
-                        DiffInstance(di, s, t);
                         break;
                     }
                 }
@@ -454,7 +453,6 @@ namespace MpDiff.Core
                     if (s.InstanceName == t.InstanceName)
                     {
                         instancehit = true;
-                        DiffInstance(di, s, t);
                         break;
                     }
                 }

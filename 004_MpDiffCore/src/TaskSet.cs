@@ -278,11 +278,6 @@ namespace MpDiff.Core
                 changed = true;
                 funcDesc.AppendFormat("\tGroupId changed from \"{0}\" to \"{1}\".\r\n", src.GroupId, tgt.GroupId);
             }
-            if (src.CommandLine != tgt.CommandLine)
-            {
-                changed = true;
-                funcDesc.AppendFormat("\tCommandLine changed from \"{0}\" to \"{1}\".\r\n", src.CommandLine, tgt.CommandLine);
-            }
             if (src.ScriptId != tgt.ScriptId)
             {
                 changed = true;
@@ -405,13 +400,6 @@ namespace MpDiff.Core
                     if (sa.VariableName == sa2.VariableName)
                     {
                         found = true;
-                        StringBuilder sb = new StringBuilder();
-                        DiffStateAction(di, sa2, sa, sb);
-                        if (sb.Length > 0)
-                        {
-                            changed = true;
-                            funcDesc.Append(sb.ToString());
-                        }
                         break;
                     }
                 }

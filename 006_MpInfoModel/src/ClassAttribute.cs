@@ -4,6 +4,7 @@ namespace MpInfoModel
 	{
 		public string AttributeId;
 		public string ClassId;
+		public string Description;
 		public string IsPrimary;
 		public string IsStatus;
 		public string Name;

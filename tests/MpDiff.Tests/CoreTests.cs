@@ -72,7 +72,8 @@ namespace MpDiff.Tests
 					"<ProcessingRule><RuleId>{same}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
 					"<ProcessingRule><RuleId>{pr}</RuleId><Name>Old</Name></ProcessingRule></ProcessingRules>" +
 					"<ClassDefinitions><ClassDefinition><ClassDefinitionId>{cd}</ClassDefinitionId>" +
-					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>Old</Name></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
+					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>Old</Name><ClassId>x</ClassId><Description>d1</Description></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
+					"<Tasks><Task><TaskId>{t}</TaskId><Response><StateActions><StateAction><VariableName>v</VariableName><Value>1</Value></StateAction></StateActions></Response></Task></Tasks>" +
 					"<Diagrams><Diagram><DiagramId>{d}</DiagramId><DiagramClassRelations><DiagramClassRelation><RelationId>rel</RelationId>" +
 					"<DiagramClassRelationAttrs><DiagramClassRelationAttribute><RelationAttrId>ra1</RelationAttrId></DiagramClassRelationAttribute></DiagramClassRelationAttrs>" +
 					"</DiagramClassRelation></DiagramClassRelations></Diagram></Diagrams>"),
@@ -82,7 +83,8 @@ namespace MpDiff.Tests
 					"<PrComment><CommentId>{c1}</CommentId><Sequence>1</Sequence><Type>1</Type><Comment>a</Comment></PrComment>" +
 					"<PrComment><CommentId>{c2}</CommentId><Sequence>2</Sequence><Type>1</Type><Comment>b</Comment></PrComment></PrComments></ProcessingRule></ProcessingRules>" +
 					"<ClassDefinitions><ClassDefinition><ClassDefinitionId>{cd}</ClassDefinitionId>" +
-					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>New</Name></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
+					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>New</Name><ClassId>y</ClassId><Description>d2</Description></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
+					"<Tasks><Task><TaskId>{t}</TaskId><Response><StateActions><StateAction><VariableName>v</VariableName><Value>2</Value></StateAction></StateActions></Response></Task></Tasks>" +
 					"<Diagrams><Diagram><DiagramId>{d}</DiagramId><DiagramClassRelations><DiagramClassRelation><RelationId>rel</RelationId>" +
 					"</DiagramClassRelation></DiagramClassRelations></Diagram></Diagrams>"),
 				false, false);
@@ -94,7 +96,9 @@ namespace MpDiff.Tests
 				"PrComment: MS Knowledge has changed from \"\" to \"ab\"\r\n", Item(engine, "ProcessingRules", "{pr}").Informational.Description);
 			DiffItem cd = Item(engine, "ClassDefinitions", "{cd}");
 			Assert.Equal(DiffState.Changed, cd.Informational.State);
-			Assert.Contains("Name has changed from \"Old\" to \"New\"", cd.Informational.Description);
+			Assert.Equal("ClassAttribute: Old\r\n\tDescription has changed from \"d1\" to \"d2\"\r\n\tName has changed from \"Old\" to \"New\"\r\n", cd.Informational.Description);
+			Assert.Equal("ClassAttribute: Old\r\n\tClassId has changed from \"x\" to \"y\"\r\n", cd.Functional.Description);
+			Assert.Equal("Response:\r\nStateAction:\r\n\tValue has changed from \"1\" to \"2\".\r\n", Item(engine, "Tasks", "{t}").Functional.Description);
 			DiffItem diagram = Item(engine, "Diagrams", "{d}");
 			Assert.Equal(DiffState.Changed, diagram.Functional.State);
 			Assert.Contains("DiagramClassRelationAttribute \"ra1\" has been deleted.", diagram.Functional.Description);
