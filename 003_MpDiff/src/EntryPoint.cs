@@ -85,7 +85,7 @@ namespace MpDiff
 						outputFName = val;
 					}
 					int dotpos = outputFName.LastIndexOf('.');
-					if (dotpos != -1)
+					if (dotpos > outputFName.LastIndexOfAny(new Char[]{Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar}))
 					{
 						outputFName = outputFName.Substring(0,dotpos);
 					}
@@ -103,15 +103,20 @@ namespace MpDiff
 					}
 					break;
 				case "/V":
-					verbose.ParseCmdString(val);
+					if (!verbose.ParseCmdString(val))
+					{
+						Console.WriteLine(verbose.ErrorMessage);
+						PrintUsage();
+						return;
+					}
 					break;
 				case "/L10N":
 					l10nMode = true;
 					break;
 				case "/NOKB":
 					string tmpStr = val;
-					tmpStr.TrimStart(new Char[]{});
-					tmpStr.TrimEnd(new Char[]{});
+					tmpStr = tmpStr.TrimStart(new Char[]{});
+					tmpStr = tmpStr.TrimEnd(new Char[]{});
 
 					if (tmpStr == "1")
 					{
@@ -167,6 +172,7 @@ namespace MpDiff
 				// Loads schema.
 				XmlTextReader tr = new XmlTextReader("mommp.xsd");
 				XmlSchema s = XmlSchema.Read(tr, new ValidationEventHandler(SchemaError));
+				tr.Close();
 
 				// Validates the source MP file against the schema.
 				try
@@ -179,6 +185,7 @@ namespace MpDiff
 					vr1.ValidationEventHandler += new ValidationEventHandler(ValidationError);
 
 					while (vr1.Read()) {}
+					vr1.Close();
 
 					if (!validationStatus)
 					{
@@ -205,6 +212,7 @@ namespace MpDiff
 					vr2.ValidationEventHandler += new ValidationEventHandler(ValidationError);
 
 					while (vr2.Read()) {}
+					vr2.Close();
 
 					if (!validationStatus)
 					{

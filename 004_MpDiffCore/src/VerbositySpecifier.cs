@@ -104,6 +104,9 @@ namespace MpDiff.Core
                             break;
                         case 'B':
                             break;
+                        default:
+                            errMsg += "ERROR: unknown verbosity character '" + c[i] + "'\r\n";
+                            return false;
                     }
                 }
 
