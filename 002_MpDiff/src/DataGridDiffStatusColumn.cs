@@ -5,6 +5,15 @@ namespace MpDiff
 {
 	public class DataGridDiffStatusColumn : DataGridTextBoxColumn
 	{
+		// Made once and shared by every paint, so painting allocates no brush or font.
+		private static Brush changedBackBrush = new SolidBrush(Color.FromArgb(255, 255, 192));
+		private static Brush changedForeBrush = new SolidBrush(Color.FromArgb(90, 90, 0));
+		private static Brush addedBackBrush = new SolidBrush(Color.FromArgb(192, 255, 192));
+		private static Brush addedForeBrush = new SolidBrush(Color.FromArgb(48, 90, 0));
+		private static Brush deletedBackBrush = new SolidBrush(Color.FromArgb(255, 153, 153));
+		private static Brush deletedForeBrush = new SolidBrush(Color.FromArgb(144, 0, 48));
+		private static Font dgfont = new Font(FontFamily.GenericSansSerif, 8.25f);
+
 		public DataGridDiffStatusColumn() 
 		{
 		}
@@ -33,54 +42,52 @@ namespace MpDiff
 		}
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int row)
 		{
-			Brush BackBrush = new SolidBrush(System.Drawing.Color.White);
-			Brush ForeBrush = new SolidBrush(System.Drawing.Color.Black);
+			Brush BackBrush = Brushes.White;
+			Brush ForeBrush = Brushes.Black;
 
 			string s = (string)GetColumnValueAtRow(source, row);
 			if (s == null) return;
 			switch(s)
 			{
 				case "Changed":
-					BackBrush = new SolidBrush(Color.FromArgb(255, 255, 192));
-					ForeBrush = new SolidBrush(Color.FromArgb(90, 90, 0));
+					BackBrush = changedBackBrush;
+					ForeBrush = changedForeBrush;
 					break;
 				case "Added":
-					BackBrush = new SolidBrush(Color.FromArgb(192, 255, 192));
-					ForeBrush = new SolidBrush(Color.FromArgb(48, 90, 0));
+					BackBrush = addedBackBrush;
+					ForeBrush = addedForeBrush;
 					break;
 				case "Deleted":
-					BackBrush = new SolidBrush(Color.FromArgb(255, 153, 153));
-					ForeBrush = new SolidBrush(Color.FromArgb(144, 0, 48));
+					BackBrush = deletedBackBrush;
+					ForeBrush = deletedForeBrush;
 					break;
 			}
 			g.FillRectangle(BackBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
-			Font dgfont = new Font(FontFamily.GenericSansSerif, 8.25f);
 			g.DrawString(s, dgfont, ForeBrush, (float)bounds.X, (float)bounds.Y);
 		}
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int row, bool alignToRight)
 		{
-			Brush BackBrush = new SolidBrush(System.Drawing.Color.White);
-			Brush ForeBrush = new SolidBrush(System.Drawing.Color.Black);
+			Brush BackBrush = Brushes.White;
+			Brush ForeBrush = Brushes.Black;
 
 			string s = (string)GetColumnValueAtRow(source, row);
 			if (s == null) return;
 			switch(s)
 			{
 				case "Changed":
-					BackBrush = new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 192));
-					ForeBrush = new System.Drawing.SolidBrush(Color.FromArgb(90, 90, 0));
+					BackBrush = changedBackBrush;
+					ForeBrush = changedForeBrush;
 					break;
 				case "Added":
-					BackBrush = new SolidBrush(Color.FromArgb(192, 255, 192));
-					ForeBrush = new SolidBrush(Color.FromArgb(48, 90, 0));
+					BackBrush = addedBackBrush;
+					ForeBrush = addedForeBrush;
 					break;
 				case "Deleted":
-					BackBrush = new SolidBrush(Color.FromArgb(255, 153, 153));
-					ForeBrush = new SolidBrush(Color.FromArgb(144, 0, 48));
+					BackBrush = deletedBackBrush;
+					ForeBrush = deletedForeBrush;
 					break;
 			}
 			g.FillRectangle(BackBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
-			Font dgfont = new Font(FontFamily.GenericSansSerif, 8.25f);
 			g.DrawString(s, dgfont, ForeBrush, (float)bounds.X, (float)bounds.Y);
 		}
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int row, Brush backBrush, Brush foreBrush, bool alignToRight)
@@ -90,20 +97,19 @@ namespace MpDiff
 			switch(s)
 			{
 				case "Changed":
-					backBrush = new SolidBrush(Color.FromArgb(255, 255, 192));
-					foreBrush = new SolidBrush(Color.FromArgb(90, 90, 0));
+					backBrush = changedBackBrush;
+					foreBrush = changedForeBrush;
 					break;
 				case "Added":
-					backBrush = new SolidBrush(Color.FromArgb(192, 255, 192));
-					foreBrush = new SolidBrush(Color.FromArgb(48, 90, 0));
+					backBrush = addedBackBrush;
+					foreBrush = addedForeBrush;
 					break;
 				case "Deleted":
-					backBrush = new SolidBrush(Color.FromArgb(255, 153, 153));
-					foreBrush = new SolidBrush(Color.FromArgb(144, 0, 48));
+					backBrush = deletedBackBrush;
+					foreBrush = deletedForeBrush;
 					break;
 			}
 			g.FillRectangle(backBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);	    
-			Font dgfont = new Font(FontFamily.GenericSansSerif, 8.25f);
 			g.DrawString(s, dgfont, foreBrush, (float)bounds.X, (float)bounds.Y);
 		}
 	}

@@ -35,6 +35,7 @@ namespace MpDiff
 		/// <summary>
 		/// Entry point; runs the message loop on a new main form until it closes.
 		/// </summary>
+		[STAThread]
 		public static void Main(string[] args)
 		{
 			Application.Run(new DiffMain());
@@ -1024,6 +1025,7 @@ namespace MpDiff
 			XmlTextReader schemaReader = new XmlTextReader(Path.Combine(exePath, "mommp.xsd"));
 			// Problems in the schema itself go to SchemaError instead of being thrown.
 			XmlSchema schema = XmlSchema.Read(schemaReader, new ValidationEventHandler(SchemaError));
+			schemaReader.Close();
 
 			XmlTextReader xRead;
 			XmlValidatingReader xValRead;
@@ -1040,6 +1042,7 @@ namespace MpDiff
 				while (xValRead.Read())
 				{
 				}
+				xValRead.Close();
 				if (validationStatus == false)
 				{
 					MessageBox.Show("The supplied Source XML file: " + sourceMp.FullName + ", is not a valid MP XML file.\r\nXML SCHEMA VIOLATIONS:\r\n" + errMsg.ToString());
@@ -1049,7 +1052,8 @@ namespace MpDiff
 			catch (Exception)
 			{
 				// Any exception, such as malformed XML or an unreadable file, ends the comparison
-				// without a message.
+				// with a message naming the file.
+				MessageBox.Show("Source file " + sourceMp.FullName + ", does not appear to be well-formed!");
 				return;
 			}
 
@@ -1064,6 +1068,7 @@ namespace MpDiff
 				while (xValRead2.Read())
 				{
 				}
+				xValRead2.Close();
 				if (validationStatus == false)
 				{
 					MessageBox.Show("The supplied Target XML file: " + targetMp.FullName + ", is not a valid MP XML file.\r\nXML SCHEMA VIOLATIONS:\r\n" + errMsg.ToString());
@@ -1072,6 +1077,7 @@ namespace MpDiff
 			}
 			catch (Exception)
 			{
+				MessageBox.Show("Target file " + targetMp.FullName + ", does not appear to be well-formed!");
 				return;
 			}
 
@@ -1343,6 +1349,8 @@ namespace MpDiff
 				return;
 			}
 
+			// Cleared first, so a click outside the category columns shows no earlier row's description.
+			txtDesc.Text = "";
 			// All and Changed carry one more leading column, so their offsets are shifted down by
 			// one. Example: in All, clicking grid column 4 gives 4 - 1 = 3, which is Functional.
 			int varTable = 0;
@@ -1403,7 +1411,7 @@ namespace MpDiff
 
 		/// <summary>
 		/// Prompts only the first time; after that, Save writes to the stored name. Errors from
-		/// serializing or writing are swallowed, so a failed save shows nothing.
+		/// serializing or writing are shown in a message box.
 		/// </summary>
 		private void fileSaveMenuItem_Click(object sender, System.EventArgs e)
 		{
@@ -1417,6 +1425,10 @@ namespace MpDiff
 				{
 					diffResultsFileName = saveFile.FileName;
 				}
+				else
+				{
+					return;
+				}
 			}
 			
 			try 
@@ -1424,9 +1436,9 @@ namespace MpDiff
 				XmlDocument diffXml = engine.ToXml();
 				diffXml.Save(diffResultsFileName);
 			}
-			catch(Exception) 
+			catch(Exception ex) 
 			{
-				// Silently dump any errors encountered..
+				MessageBox.Show("The diff results could not be saved to " + diffResultsFileName + ": " + ex.Message);
 			}
 		}
 
@@ -1452,9 +1464,9 @@ namespace MpDiff
 				XmlDocument diffXml = engine.ToXml();
 				diffXml.Save(diffResultsFileName);
 			}
-			catch(Exception) 
+			catch(Exception ex) 
 			{
-				// Silently dump any errors encountered..
+				MessageBox.Show("The diff results could not be saved to " + diffResultsFileName + ": " + ex.Message);
 			}
 		}
 

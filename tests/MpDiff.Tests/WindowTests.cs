@@ -160,6 +160,11 @@ namespace MpDiff.Tests
 			Click(window, "Compare Management Packs...");
 			Click(window, "Save");
 			Assert.Equal(16, Load(saved).SelectNodes("/MpDiff/set").Count);
+			string unwritable = Path.Combine(ConsoleTests.NewFolder(), "missing", "result.xml");
+			DismissMessage();
+			Answer(unwritable);
+			Click(window, "Save As...");
+			Assert.StartsWith("The diff results could not be saved to " + unwritable + ": ", message);
 
 			DiffMain reopened = new DiffMain();
 			reopened.Show();
