@@ -189,11 +189,16 @@ namespace MpDiff.Core
                     di.Functional.Description += "Criteria \"" + tgtCrit.Property.ToString() + "\" has been added.\r\n";
                 }
             }
+            ArrayList matchedResps = new ArrayList();
             foreach (Response srcResp in src.Responses)
             {
                 bool foundResp = false;
                 foreach (Response tgtResp in tgt.Responses)
                 {
+                    if (matchedResps.Contains(tgtResp))
+                    {
+                        continue;
+                    }
                     DiffItem tempDi = new DiffItem();
                     StringBuilder tempTbDesc = new StringBuilder();
                     tempDi.Source = di.Source;
@@ -204,11 +209,22 @@ namespace MpDiff.Core
                     if (tempTbDesc.Length == 0)
                     {
                         foundResp = true;
+                        matchedResps.Add(tgtResp);
+                        break;
                     }
                 }
                 if (foundResp == false)
                 {
                     di.Functional.State = DiffState.Changed;
+                    di.Functional.Description += "A response has been deleted.\r\n";
+                }
+            }
+            foreach (Response tgtResp in tgt.Responses)
+            {
+                if (matchedResps.Contains(tgtResp) == false)
+                {
+                    di.Functional.State = DiffState.Changed;
+                    di.Functional.Description += "A response has been added.\r\n";
                 }
             }
             if (src.KnowledgeBaseId != tgt.KnowledgeBaseId)

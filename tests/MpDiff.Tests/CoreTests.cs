@@ -70,6 +70,7 @@ namespace MpDiff.Tests
 			DiffEngine engine = new DiffEngine(
 				Pack("<ProcessingRules><ProcessingRule><RuleId>{resp}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
 					"<ProcessingRule><RuleId>{same}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
+					"<ProcessingRule><RuleId>{dup}</RuleId><Responses><Response><Command>a.cmd</Command></Response><Response><Command>a.cmd</Command></Response></Responses></ProcessingRule>" +
 					"<ProcessingRule><RuleId>{pr}</RuleId><Name>Old</Name></ProcessingRule></ProcessingRules>" +
 					"<ClassDefinitions><ClassDefinition><ClassDefinitionId>{cd}</ClassDefinitionId>" +
 					"<ClassAttributes><ClassAttribute><AttributeId>{a}</AttributeId><Name>Old</Name><ClassId>x</ClassId><Description>d1</Description></ClassAttribute></ClassAttributes></ClassDefinition></ClassDefinitions>" +
@@ -79,6 +80,7 @@ namespace MpDiff.Tests
 					"</DiagramClassRelation></DiagramClassRelations></Diagram></Diagrams>"),
 				Pack("<ProcessingRules><ProcessingRule><RuleId>{resp}</RuleId><Responses><Response><Command>reboot.cmd</Command></Response></Responses></ProcessingRule>" +
 					"<ProcessingRule><RuleId>{same}</RuleId><Responses><Response><Command>restart.cmd</Command></Response></Responses></ProcessingRule>" +
+					"<ProcessingRule><RuleId>{dup}</RuleId><Responses><Response><Command>a.cmd</Command></Response><Response><Command>b.cmd</Command></Response></Responses></ProcessingRule>" +
 					"<ProcessingRule><RuleId>{pr}</RuleId><Name>New</Name><PrComments>" +
 					"<PrComment><CommentId>{c1}</CommentId><Sequence>1</Sequence><Type>1</Type><Comment>a</Comment></PrComment>" +
 					"<PrComment><CommentId>{c2}</CommentId><Sequence>2</Sequence><Type>1</Type><Comment>b</Comment></PrComment></PrComments></ProcessingRule></ProcessingRules>" +
@@ -92,6 +94,7 @@ namespace MpDiff.Tests
 
 			Assert.Equal(DiffState.Changed, Item(engine, "ProcessingRules", "{resp}").Functional.State);
 			Assert.Equal(DiffState.Unchanged, Item(engine, "ProcessingRules", "{same}").Functional.State);
+			Assert.Equal("A response has been deleted.\r\nA response has been added.\r\n", Item(engine, "ProcessingRules", "{dup}").Functional.Description);
 			Assert.Equal("Name has changed from \"Old\" to \"New\"\r\nPrComment \"{c1}\" has been added.\r\nPrComment \"{c2}\" has been added.\r\n" +
 				"PrComment: MS Knowledge has changed from \"\" to \"ab\"\r\n", Item(engine, "ProcessingRules", "{pr}").Informational.Description);
 			DiffItem cd = Item(engine, "ClassDefinitions", "{cd}");
