@@ -28,7 +28,7 @@ namespace MpDiff.Core
             {
                 if (items.ContainsKey(d.DiagramId))
                 {
-                    DiffItem item = (DiffItem)(items[d.DiagramId]);
+                    DiffItem item = (DiffItem)items[d.DiagramId];
                     item.Target = d;
                 }
                 else
@@ -67,11 +67,11 @@ namespace MpDiff.Core
         {
             foreach (string key in items.Keys)
             {
-                DiffItem di = (DiffItem)(items[key]);
+                DiffItem di = (DiffItem)items[key];
                 if (di.Functional.State == DiffState.NotApplicable)
                 {
-                    MpInfoModel.Diagram src = (MpInfoModel.Diagram)(di.Source);
-                    MpInfoModel.Diagram tgt = (MpInfoModel.Diagram)(di.Target);
+                    MpInfoModel.Diagram src = (MpInfoModel.Diagram)di.Source;
+                    MpInfoModel.Diagram tgt = (MpInfoModel.Diagram)di.Target;
 
                     if (src.Style != tgt.Style)
                     {

@@ -179,7 +179,7 @@ public abstract class DiffSet
 	public string ToString(VerbositySpecifier verbosity)
 {StringBuilder finalBuff = new StringBuilder();
 
-		StringBuilder removedBuff = new StringBuilder();
+		StringBuilder shownBuff = new StringBuilder();
 
 
 
@@ -195,7 +195,7 @@ public abstract class DiffSet
 
 		//Grouping the output by Diff State value
 
-		for (int i = 0; i <= 5; i++) {
+		for (int i = 0; i <= (int) DiffState.Unchanged; i++) {
 			foreach (string ID in items.Keys) {
 				DiffItem item = (DiffItem) items[ID];
 
@@ -263,7 +263,7 @@ public abstract class DiffSet
 					//Actually place an item in the relevant buffer
 
 					if (show) {
-						removedBuff.Append(item.ToString());
+						shownBuff.Append(item.ToString());
 					}
 				}
 			}
@@ -271,8 +271,8 @@ public abstract class DiffSet
 
 
 
-		if (removedBuff.Length > 0) {
-			finalBuff.Append(removedBuff.ToString());
+		if (shownBuff.Length > 0) {
+			finalBuff.Append(shownBuff.ToString());
 
 			return finalBuff.ToString();
 		} else {

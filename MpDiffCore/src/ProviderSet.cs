@@ -23,26 +23,26 @@ namespace MpDiff.Core
                 di.Source = p;
                 items.Add(di.Identifier, di);
             }
-            DiffItem di1;
+            DiffItem dx;
             foreach (Provider p in this.tgtMp.Providers)
             {
                 if (items.ContainsKey(p.ProviderId))
                 {
-                    di1 = (DiffItem)items[p.ProviderId];
-                    di1.Target = p;
+                    dx = (DiffItem)items[p.ProviderId];
+                    dx.Target = p;
                 }
                 else
                 {
                     // new provider
-                    di1 = new DiffItem();
-                    di1.Identifier = p.ProviderId;
-                    di1.DisplayName = p.Name;
-                    di1.Target = p;
-                    di1.Informational.State = DiffState.Added;
-                    di1.Functional.State = DiffState.Added;
-                    di1.Organizational.State = DiffState.Added;
-                    di1.Deployment.State = DiffState.Added;
-                    items.Add(di1.Identifier, di1);
+                    dx = new DiffItem();
+                    dx.Identifier = p.ProviderId;
+                    dx.DisplayName = p.Name;
+                    dx.Target = p;
+                    dx.Informational.State = DiffState.Added;
+                    dx.Functional.State = DiffState.Added;
+                    dx.Organizational.State = DiffState.Added;
+                    dx.Deployment.State = DiffState.Added;
+                    items.Add(dx.Identifier, dx);
                 }
             }
             bool hit;
@@ -71,16 +71,16 @@ namespace MpDiff.Core
         public override void Diff()
         {
             DiffItem di;
-            Provider srcse;
-            Provider tgtse;
+            Provider srcProvider;
+            Provider tgtProvider;
             foreach (string key in items.Keys)
             {
                 di = (DiffItem)items[key];
                 if (di.Functional.State == DiffState.NotApplicable)
                 {
-                    srcse = (Provider)di.Source;
-                    tgtse = (Provider)di.Target;
-                    DiffProvider(di, srcse, tgtse);
+                    srcProvider = (Provider)di.Source;
+                    tgtProvider = (Provider)di.Target;
+                    DiffProvider(di, srcProvider, tgtProvider);
                     di.SetUnchanged();
                 }
             }

@@ -33,19 +33,19 @@ namespace MpDiff.Core
 
 			DiffItem extdi;
 
-			foreach (Script tgtGrp in tgtMp.Scripts)
+			foreach (Script tgtScript in tgtMp.Scripts)
 			{
-				if (items.ContainsKey(tgtGrp.ScriptId)) 
+				if (items.ContainsKey(tgtScript.ScriptId)) 
 				{
-					extdi = (DiffItem)items[tgtGrp.ScriptId];
-					extdi.Target = tgtGrp;
+					extdi = (DiffItem)items[tgtScript.ScriptId];
+					extdi.Target = tgtScript;
 				}
 				else
 				{
 					di = new DiffItem();
-					di.Identifier = tgtGrp.ScriptId;
-					di.DisplayName = tgtGrp.Name;
-					di.Target = tgtGrp;
+					di.Identifier = tgtScript.ScriptId;
+					di.DisplayName = tgtScript.Name;
+					di.Target = tgtScript;
 					di.Informational.State = DiffState.Added;
 					di.Functional.State = DiffState.Added;
 					di.Organizational.State = DiffState.Added;
@@ -55,13 +55,13 @@ namespace MpDiff.Core
 			}
 
 			bool bFound;
-			foreach (string rgId in items.Keys) 
+			foreach (string scriptId in items.Keys) 
 			{
-				di = (DiffItem)items[rgId];
+				di = (DiffItem)items[scriptId];
 				bFound = false;
 				foreach(Script tgtScript in tgtMp.Scripts)
 				{
-					if(tgtScript.ScriptId == rgId)
+					if(tgtScript.ScriptId == scriptId)
 					{
 						bFound = true;
 					}

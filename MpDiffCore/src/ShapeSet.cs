@@ -18,32 +18,32 @@ namespace MpDiff.Core
 			this.tgtMp = tgtMp;
 			DiffItem di;
 
-			foreach (Shape srcGrp in srcMp.Shapes)
+			foreach (Shape srcShape in srcMp.Shapes)
 			{
 
 				di = new DiffItem();
-				di.Identifier = srcGrp.ShapeId;
-				di.DisplayName = srcGrp.Name;
-				di.Source = srcGrp;
+				di.Identifier = srcShape.ShapeId;
+				di.DisplayName = srcShape.Name;
+				di.Source = srcShape;
 				items.Add(di.Identifier, di);
 
 			}
 
 			DiffItem extdi;
 
-			foreach (Shape tgtGrp in tgtMp.Shapes)
+			foreach (Shape tgtShape in tgtMp.Shapes)
 			{
-				if (items.ContainsKey(tgtGrp.ShapeId)) 
+				if (items.ContainsKey(tgtShape.ShapeId)) 
 				{
-					extdi = (DiffItem)items[tgtGrp.ShapeId];
-					extdi.Target = tgtGrp;
+					extdi = (DiffItem)items[tgtShape.ShapeId];
+					extdi.Target = tgtShape;
 				}
 				else
 				{
 					di = new DiffItem();
-					di.Identifier = tgtGrp.ShapeId;
-					di.DisplayName = tgtGrp.Name;
-					di.Target = tgtGrp;
+					di.Identifier = tgtShape.ShapeId;
+					di.DisplayName = tgtShape.Name;
+					di.Target = tgtShape;
 					di.Informational.State = DiffState.Added;
 					di.Functional.State = DiffState.Added;
 					di.Organizational.State = DiffState.Added;
@@ -53,13 +53,13 @@ namespace MpDiff.Core
 			}
 
 			bool bFound;
-			foreach (string rgId in items.Keys) 
+			foreach (string shapeId in items.Keys) 
 			{
-				di = (DiffItem)items[rgId];
+				di = (DiffItem)items[shapeId];
 				bFound = false;
 				foreach(Shape tgtShape in tgtMp.Shapes)
 				{
-					if(tgtShape.ShapeId == rgId)
+					if(tgtShape.ShapeId == shapeId)
 					{
 						bFound = true;
 					}

@@ -79,8 +79,8 @@ namespace MpDiff.Core
                 DiffItem di = (DiffItem)items[key];
                 if (di.Functional.State == DiffState.NotApplicable)
                 {
-                    Task src = ((Task)(di.Source));
-                    Task tgt = ((Task)(di.Target));
+                    Task src = (Task)di.Source;
+                    Task tgt = (Task)di.Target;
                     DiffTask(di, src, tgt);
                     di.SetUnchanged();
                 }
@@ -368,16 +368,16 @@ namespace MpDiff.Core
                     funcDesc.Append(sb.ToString());
                 }
             }
-            foreach (StateAction sa in src.StateActions)
+            foreach (StateAction srcAction in src.StateActions)
             {
                 bool found = false;
-                foreach (StateAction sa2 in tgt.StateActions)
+                foreach (StateAction tgtAction in tgt.StateActions)
                 {
-                    if (sa.VariableName == sa2.VariableName)
+                    if (srcAction.VariableName == tgtAction.VariableName)
                     {
                         found = true;
                         StringBuilder sb = new StringBuilder();
-                        DiffStateAction(di, sa, sa2, sb);
+                        DiffStateAction(di, srcAction, tgtAction, sb);
                         if (sb.Length > 0)
                         {
                             changed = true;
@@ -389,15 +389,15 @@ namespace MpDiff.Core
                 if (!found)
                 {
                     changed = true;
-                    funcDesc.AppendFormat("StateAction \"{0}\" was deleted.\r\n", sa.VariableName);
+                    funcDesc.AppendFormat("StateAction \"{0}\" was deleted.\r\n", srcAction.VariableName);
                 }
             }
-            foreach (StateAction sa in tgt.StateActions)
+            foreach (StateAction tgtAction in tgt.StateActions)
             {
                 bool found = false;
-                foreach (StateAction sa2 in src.StateActions)
+                foreach (StateAction srcAction in src.StateActions)
                 {
-                    if (sa.VariableName == sa2.VariableName)
+                    if (tgtAction.VariableName == srcAction.VariableName)
                     {
                         found = true;
                         break;
@@ -406,7 +406,7 @@ namespace MpDiff.Core
                 if (!found)
                 {
                     changed = true;
-                    funcDesc.AppendFormat("StateAction \"{0}\" was added.\r\n", sa.VariableName);
+                    funcDesc.AppendFormat("StateAction \"{0}\" was added.\r\n", tgtAction.VariableName);
                 }
             }
             if (!changed) { funcDesc.Length = start; }
