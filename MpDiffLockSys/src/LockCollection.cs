@@ -67,37 +67,37 @@ namespace MpDiff.LockSys
 				DiffItem di = (DiffItem)set.Items[li.ID];
 				if (di == null) continue;
 
-				bool flag = false;
+				bool violated = false;
 
 				if (li.FunctionalLocked && di.Functional.State != DiffState.Unchanged)
 				{
-					flag = true;
+					violated = true;
 					li.FunctionalViolation = true;
 					li.ViolationMessage.AppendFormat("\tFunctional violated lock.\n");
 				}
 
 				if (li.InformationalLocked && di.Informational.State != DiffState.Unchanged)
 				{
-					flag = true;
+					violated = true;
 					li.InformationViolation = true;
 					li.ViolationMessage.AppendFormat("\tInformational violated lock.\n");
 				}
 
 				if (li.OrganizationalLocked && di.Organizational.State != DiffState.Unchanged)
 				{
-					flag = true;
+					violated = true;
 					li.OrganizationalViolation = true;
 					li.ViolationMessage.AppendFormat("\tOrganizational violated lock.\n");
 				}
 
 				if (li.DeploymentLocked && di.Deployment.State != DiffState.Unchanged)
 				{
-					flag = true;
+					violated = true;
 					li.DeploymentViolation = true;
 					li.ViolationMessage.AppendFormat("\tDeployment violated lock.\n");
 				}
 
-				if (flag)
+				if (violated)
 				{
 					Console.WriteLine("ID: {0}", li.ID);
 					Console.WriteLine("Name: {0}", li.DisplayName);
