@@ -28,7 +28,7 @@ namespace MpDiff
 			String outputFName = "diffout";
 			Char[] breaker = new Char[1] {':'};
 			bool schemaValidate = true;
-			bool v2Only = false;
+			bool ignoreKb = false;
 			bool l10nMode = false;
 
 			VerbositySpecifier verbose = new VerbositySpecifier();
@@ -120,7 +120,7 @@ namespace MpDiff
 
 					if (tmpStr == "1")
 					{
-						v2Only = true;
+						ignoreKb = true;
 					}
 					break;
 				}
@@ -244,7 +244,7 @@ namespace MpDiff
 			targetMP.ParseXml(dt);
 		
 			// Runs Diff.
-			DiffEngine engine = new DiffEngine(sourceMP, targetMP, v2Only, l10nMode);
+			DiffEngine engine = new DiffEngine(sourceMP, targetMP, ignoreKb, l10nMode);
 			engine.Execute();
 
 			// Calculates output file name based on the input name.
