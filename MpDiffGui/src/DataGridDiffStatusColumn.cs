@@ -37,8 +37,7 @@ namespace MpDiff
 		}
 		protected override Size GetPreferredSize(Graphics g, object value)
 		{
-			Size sz = new Size(75, 16);
-			return (sz);
+			return new Size(75, 16);
 		}
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int row)
 		{
@@ -63,7 +62,7 @@ namespace MpDiff
 					break;
 			}
 			g.FillRectangle(BackBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
-			g.DrawString(s, dgfont, ForeBrush, (float)bounds.X, (float)bounds.Y);
+			g.DrawString(s, dgfont, ForeBrush, bounds.X, bounds.Y);
 		}
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int row, bool alignToRight)
 		{
@@ -88,7 +87,7 @@ namespace MpDiff
 					break;
 			}
 			g.FillRectangle(BackBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
-			g.DrawString(s, dgfont, ForeBrush, (float)bounds.X, (float)bounds.Y);
+			g.DrawString(s, dgfont, ForeBrush, bounds.X, bounds.Y);
 		}
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int row, Brush backBrush, Brush foreBrush, bool alignToRight)
 		{
@@ -110,7 +109,7 @@ namespace MpDiff
 					break;
 			}
 			g.FillRectangle(backBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);	    
-			g.DrawString(s, dgfont, foreBrush, (float)bounds.X, (float)bounds.Y);
+			g.DrawString(s, dgfont, foreBrush, bounds.X, bounds.Y);
 		}
 	}
 }

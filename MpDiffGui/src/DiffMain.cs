@@ -798,10 +798,10 @@ namespace MpDiff
 				DiffSet diffSet = (DiffSet)dEngine.Sets[areaKey];
 				TreeNode node = new TreeNode(areaKey);
 				detailsNode.Nodes.Add(node);
-				// isEmpty becomes true as soon as any item has any category that is not Unchanged.
+				// hasDifferences becomes true as soon as any item has any category that is not Unchanged.
 				// For example, an area with three unchanged items and one item whose Deployment is
 				// Changed ends true and keeps its bold font.
-				Boolean isEmpty = false;
+				Boolean hasDifferences = false;
 				foreach (string diffKey in diffSet.Items.Keys) 
 				{ 
 					DiffItem diffItem = (DiffItem)diffSet.Items[diffKey];
@@ -814,13 +814,13 @@ namespace MpDiff
 							diffItem.Deployment.State		 != DiffState.Unchanged 
 							) 
 						{
-							isEmpty = true;
+							hasDifferences = true;
 						}
 					}
 				}
 				// Only areas in which every item is unchanged in all four categories are switched
 				// to the regular font.
-				if (!isEmpty) 
+				if (!hasDifferences) 
 				{
 					node.NodeFont = new Font(selectorTree.Font.FontFamily, selectorTree.Font.Size);
 				}
@@ -1216,7 +1216,6 @@ namespace MpDiff
 				renderTable = selectorTree.SelectedNode.Text;
 				oldTableName = renderTable;
 
-				DataView v = (DataView)gridResults.DataSource;
 				// Sums the row header and every column except the last. If the total is below the
 				// client width minus the scroll bar, one column takes the difference: column 2 for
 				// All and the summary views, column 1 for area views. Example: gridWidth 680,
@@ -1353,16 +1352,16 @@ namespace MpDiff
 			txtDesc.Text = "";
 			// All and Changed carry one more leading column, so their offsets are shifted down by
 			// one. Example: in All, clicking grid column 4 gives 4 - 1 = 3, which is Functional.
-			int varTable = 0;
+			int columnOffset = 0;
 			if (renderTable == "All" || renderTable == "Changed") 
 			{
-				varTable = 1;
+				columnOffset = 1;
 			}
-			// Covers All and every area view; in an area view varTable is 0, so column 3 is
+			// Covers All and every area view; in an area view columnOffset is 0, so column 3 is
 			// Functional, 5 Informational, 7 Organizational and 9 Deployment.
 			if (renderTable == "All" || (renderTable != "Changed" && renderTable != "Unchanged" && renderTable != "Added" && renderTable != "Deleted" ))
 			{
-				switch(hitInfo.Column - varTable)
+				switch(hitInfo.Column - columnOffset)
 				{
 					case 3:	// Functional
 						txtDesc.Text = dItem.Functional.Description;
@@ -1382,7 +1381,7 @@ namespace MpDiff
 			{
 				// In Changed the categories sit next to each other: column 3 gives 3 - 1 = 2,
 				// which is Functional.
-				switch(hitInfo.Column - varTable)
+				switch(hitInfo.Column - columnOffset)
 				{
 					case 2:	// Functional
 						txtDesc.Text = dItem.Functional.Description;
