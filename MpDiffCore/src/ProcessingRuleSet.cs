@@ -199,13 +199,8 @@ namespace MpDiff.Core
                     {
                         continue;
                     }
-                    DiffItem tempDi = new DiffItem();
                     StringBuilder tempTbDesc = new StringBuilder();
-                    tempDi.Source = di.Source;
-                    tempDi.Target = di.Target;
-                    tempDi.Functional.State = DiffState.Unchanged;
-                    tempDi.Informational.State = DiffState.Unchanged;
-                    TaskSet.DiffResponse(tempDi, srcResp, tgtResp, tempTbDesc);
+                    TaskSet.DiffResponse(di, srcResp, tgtResp, tempTbDesc);
                     if (tempTbDesc.Length == 0)
                     {
                         foundResp = true;
